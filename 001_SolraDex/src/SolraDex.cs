@@ -205,7 +205,8 @@ namespace SolraDex
 	{
 		None,
 		Activated,
-		Deactivated
+		Deactivated,
+		Outdated
 	};
 
 	/// <summary>
