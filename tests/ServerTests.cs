@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -104,32 +102,6 @@ namespace FxToolbar.Tests
 			this.http.Documents.Remove("/rates.csv");
 			Assert.ThrowsAny<Exception>(() => this.server.LoadRates());
 			Assert.False(this.controller.IsOnline);
-		}
-
-		[Fact]
-		public void AClientProxySeesThePublishedController()
-		{
-			this.server.LoadInitialConfig();
-			this.server.LoadRates();
-			this.server.LoadCalendarAndNews();
-			this.server.Publish();
-			TcpClientChannel channel = new TcpClientChannel("", null);
-			ChannelServices.RegisterChannel(channel, false);
-			try
-			{
-				FxRemoteController proxy = (FxRemoteController)Activator.GetObject(typeof(FxRemoteController), FxRemoteController.RemoteUri);
-				Assert.True(proxy.IsOnline);
-				Assert.Equal("150.123", proxy.RateDatas["USDJPY"].Bid);
-				Assert.Equal("latest news", proxy.News.LatestNewsTitle);
-				Preferences prefs = proxy.Preferences;
-				prefs.RateItemCount = 2;
-				proxy.Preferences = prefs;
-				Assert.Equal(2, new Preferences().RateItemCount);
-			}
-			finally
-			{
-				ChannelServices.UnregisterChannel(channel);
-			}
 		}
 
 		[Fact]

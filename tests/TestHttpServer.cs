@@ -11,7 +11,7 @@ namespace FxToolbar.Tests
 	/// Serves fixed documents by path from an HttpListener on 127.0.0.1; a path it does not hold
 	/// answers 404.
 	/// </summary>
-	internal sealed class TestHttpServer : IDisposable
+	public sealed class TestHttpServer : IDisposable
 	{
 		private readonly HttpListener listener = new HttpListener();
 		public readonly Dictionary<string, string> Documents = new Dictionary<string, string>();

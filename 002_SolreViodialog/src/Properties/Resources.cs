@@ -6,7 +6,6 @@ namespace SolreVio.Properties {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     internal class Resources {
         private static global::System.Resources.ResourceManager resourceMan;
-        private static global::System.Globalization.CultureInfo resourceCulture;
         internal Resources() {
         }
         /// <summary>
@@ -25,7 +24,7 @@ namespace SolreVio.Properties {
         /// </summary>
         internal static string DescriptionFormat {
             get {
-                return ResourceManager.GetString("DescriptionFormat", resourceCulture);
+                return ResourceManager.GetString("DescriptionFormat", null);
             }
         }
         /// <summary>
@@ -33,7 +32,7 @@ namespace SolreVio.Properties {
         /// </summary>
         internal static string DisclaimersFormat {
             get {
-                return ResourceManager.GetString("DisclaimersFormat", resourceCulture);
+                return ResourceManager.GetString("DisclaimersFormat", null);
             }
         }
         /// <summary>
@@ -41,7 +40,7 @@ namespace SolreVio.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap window_itemtitlebar {
             get {
-                object obj = ResourceManager.GetObject("window_itemtitlebar", resourceCulture);
+                object obj = ResourceManager.GetObject("window_itemtitlebar", null);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

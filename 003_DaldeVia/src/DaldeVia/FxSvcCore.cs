@@ -424,7 +424,7 @@ namespace DaldeVia
         ["name"] = (object) "",
         ["timeout"] = (object) timeout
       }, (IClientChannelSinkProvider) null);
-      ChannelServices.RegisterChannel((IChannel) clientChannel, true);
+      ChannelServices.RegisterChannel((IChannel) clientChannel, typeof (ISecurableChannel).IsInstanceOfType((object) clientChannel));
       this.clientChannel = clientChannel;
     }
 

@@ -202,6 +202,14 @@ namespace DaldeVia
             }
         }
 
+        protected override void OnBoundsChanged()
+        {
+            // The hosted strip takes the item's size. Mono's host only aligns the strip in the
+            // item's bounds and keeps the strip's first size, which pushes the label into overflow.
+            this.Control.Size = this.Size;
+            base.OnBoundsChanged();
+        }
+
         public void UpdateRate()
         {
             // A null entry or any exception while reading the quote falls through to ClearRate.

@@ -29,6 +29,14 @@ namespace DaldeVia
         public static string LocalLowApplicationData =>
             GetKnownFolderPath(new Guid("A520A1A4-1780-4FF6-BD18-167343C5AF16"));
 
+        /// <summary>
+        /// 64 bit の Windows か
+        /// </summary>
+        public static bool Is64BitOS()
+        {
+            return Environment.Is64BitOperatingSystem;
+        }
+
         public static string GetKnownFolderPath(Guid knownFolderId)
         {
             IntPtr pszPath = IntPtr.Zero;

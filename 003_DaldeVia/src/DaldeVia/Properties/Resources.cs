@@ -131,19 +131,11 @@ namespace DaldeVia.Properties {
         }
         
         /// <summary>
-        ///   通貨ペア: {0}
-        ///
-        ///指標名: {1}
-        ///
-        ///予想: {2}
-        ///
-        ///前回: {3}
-        ///
-        ///重要度: {4} のローカライズされた文字列を検索します。
+        ///   {0}分前 のローカライズされた文字列を検索します。
         /// </summary>
         internal static string CONFIG_ALARMITEM_FORMAT {
-            // The format has five placeholders, {0} to {4}. string.Format with fewer than five
-            // arguments throws FormatException.
+            // The format has one placeholder, {0}: the minutes before the event that
+            // PreferenceDlg passes for each alarm item.
             get {
                 return ResourceManager.GetString("CONFIG_ALARMITEM_FORMAT", resourceCulture);
             }

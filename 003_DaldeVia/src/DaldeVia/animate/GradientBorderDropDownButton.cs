@@ -738,7 +738,7 @@ namespace DaldeVia.animate
         {
             if (Enabled)
             {
-                Color color = g.GetNearestColor(ForeColor);
+                Color color = ForeColor;
                 using (Brush brush = new SolidBrush(color))
                 {
                     g.DrawString(text, Font, brush, rect, StringFormat);
@@ -746,7 +746,7 @@ namespace DaldeVia.animate
             }
             else
             {
-                Color color = g.GetNearestColor(InnerColor);
+                Color color = InnerColor;
                 ControlPaint.DrawStringDisabled(g, text, Font, color, rect, StringFormat);
             }
         }
@@ -778,7 +778,7 @@ namespace DaldeVia.animate
             // why the byte arrays below are built as B, G, R, A.
             BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
-            int scan0_ptr = bitmapData.Scan0.ToInt32();
+            long scan0_ptr = bitmapData.Scan0.ToInt64();
             byte blue = color.B;
             byte green = color.G;
             byte red = color.R;
