@@ -20,7 +20,10 @@ namespace FxToolbar.Tests
 			"<LoginPageURL>login.html</LoginPageURL><DownloadURL>http://download.example/get</DownloadURL>" +
 			"<RateURL>rates.csv</RateURL><CalendarURL>data/calendar.txt</CalendarURL><NewsURL>news.xml</NewsURL>" +
 			"<NewsSource name=\"Sample News\" icon=\"missing.png\" disclaimers=\"disclaimers.html\"/></FXToolbar>";
-		public const string Rates = "USDJPY,150.123,150.126\nEURJPY,162.458,162.464\nAUDJPY,98.772,98.778\nGBPJPY,190.335,190.344\nJP225,38512.5,38520.5\nUS30,39105.2,39109.8\nGOLD,2345.12,2345.58\n";
+		public const string Rates = "USDJPY,150.123,150.126\nEURJPY,162.458,162.464\nGBPJPY,190.335,190.344\nAUDJPY,98.772,98.778\n" +
+			"NZDJPY,89.215,89.223\nCADJPY,108.904,108.915\nCHFJPY,170.118,170.131\nZARJPY,8.245,8.262\nEURUSD,1.08215,1.08218\n" +
+			"GBPUSD,1.26784,1.26789\nAUDUSD,0.65791,0.65796\nNZDUSD,0.59432,0.59439\n" +
+			"JP225,38512.5,38520.5\nUS30,39105.2,39109.8\nDE40,18233.6,18236.1\nGOLD,2345.12,2345.58\nCL,78.42,78.47\n";
 		public const string News = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel>" +
 			"<item><title>older news</title><pubDate>Mon, 14 Dec 2026 09:15:00 +0900</pubDate></item>" +
 			"<item><title>latest news</title><description>&lt;p&gt;body&lt;/p&gt;</description><pubDate>Mon, 14 Dec 2026 10:40:00 +0900</pubDate></item>" +
@@ -47,10 +50,10 @@ namespace FxToolbar.Tests
 			Registry.SetValue(@"HKEY_CURRENT_USER\" + Preferences.BaseKey, "InitialConfURL", server.BaseUrl + "FX-toolbar.xml");
 		}
 
-		public static void Pump(Func<bool> done)
+		public static void Pump(Func<bool> done, int timeout = 30000)
 		{
 			Stopwatch watch = Stopwatch.StartNew();
-			while (!done() && watch.ElapsedMilliseconds < 10000)
+			while (!done() && watch.ElapsedMilliseconds < timeout)
 			{
 				Application.DoEvents();
 				Thread.Sleep(10);

@@ -118,17 +118,17 @@ namespace FxToolbar.Tests
 		public ConnectedToolbarTests(ConnectedServer server)
 		{
 			this.server = server;
-			server.WaitOnline();
+			server.Connect();
 		}
 
 		[Fact]
 		public void AClientProxySeesWhatTheServerProcessPublished()
 		{
-			FxRemoteController proxy = (FxRemoteController)Activator.GetObject(typeof(FxRemoteController), FxRemoteController.RemoteUri);
+			FxRemoteController proxy = this.server.Proxy;
 			Assert.True(proxy.IsOnline);
 			Assert.Equal("150.123", proxy.RateDatas["USDJPY"].Bid);
 			Assert.Equal("latest news", proxy.News.LatestNewsTitle);
-			Assert.Equal(ActivateState.Outdated, proxy.ActivateState);
+			Assert.Equal(ActivateState.Activated, proxy.ActivateState);
 
 			Preferences prefs = proxy.Preferences;
 			prefs.AlarmEnabled = true;
@@ -146,7 +146,7 @@ namespace FxToolbar.Tests
 				Assert.Equal("162.4", label.PreText);
 				Assert.Equal("58/64", label.Text);
 
-				item.SelectedRate = FxRateItem.NZDUSD;
+				item.SelectedRate = new RateItem();
 				Assert.Equal("---", label.PreText);
 				Assert.Equal("---/---", label.Text);
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
@@ -249,12 +250,13 @@ namespace DaldeVia
         }
 
         /// <summary>
-        /// Runs just before the dropdown opens. The header items have no Tag and are skipped. A
-        /// null rate entry throws here, and the refresh stops at that item.
+        /// Runs just before the dropdown opens. The header items have no Tag and are skipped, as is
+        /// the separator that the "-" header becomes. A null rate entry throws here, and the
+        /// refresh stops at that item.
         /// </summary>
         private void UpdateDropDownItems()
         {
-            foreach (ToolStripMenuItem item in this.selectButton.DropDownItems)
+            foreach (ToolStripMenuItem item in this.selectButton.DropDownItems.OfType<ToolStripMenuItem>())
             {
                 if (item.Tag != null)
                 {
@@ -494,7 +496,11 @@ namespace DaldeVia
 
             protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
             {
-                // Do Nothing
+                // The selection dropdown shares this renderer; it keeps its menu background.
+                if (e.ToolStrip is ToolStripDropDown)
+                {
+                    base.OnRenderToolStripBackground(e);
+                }
             }
 
             protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)

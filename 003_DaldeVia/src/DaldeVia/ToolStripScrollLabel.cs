@@ -90,12 +90,12 @@ namespace DaldeVia
                 this.Owner.Renderer.DrawLabelBackground(new ToolStripItemRenderEventArgs(e.Graphics, this));
             }
             Color color = this.Enabled ? this.ForeColor : SystemColors.GrayText;
-            Rectangle bounds = new Rectangle(Point.Empty, this.Size);
-            TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix;
-            TextRenderer.DrawText(e.Graphics, this.Text, this.Font, new Rectangle(bounds.X - this.position, bounds.Y, int.MaxValue / 2, bounds.Height), color, flags);
+            TextFormatFlags flags = TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
+            int top = (this.Height - this.Font.Height) / 2;
+            TextRenderer.DrawText(e.Graphics, this.Text, this.Font, new Point(-this.position, top), color, flags);
             if (this.position != 0)
             {
-                TextRenderer.DrawText(e.Graphics, this.nextText, this.Font, new Rectangle(bounds.Right - this.position, bounds.Y, int.MaxValue / 2, bounds.Height), color, flags);
+                TextRenderer.DrawText(e.Graphics, this.nextText, this.Font, new Point(this.Width - this.position, top), color, flags);
             }
         }
 
