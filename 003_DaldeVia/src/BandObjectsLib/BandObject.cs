@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
 namespace BandObjectsLib {
     /// <summary>
@@ -59,6 +60,67 @@ namespace BandObjectsLib {
 
         protected virtual void OnDocumentComplete(DocumentCompleteEventArgs e) {
         }
+
+        #region COM registration
+
+        private const string ToolbarKey = @"Software\Microsoft\Internet Explorer\Toolbar";
+
+        /// <summary>
+        /// RegisterAssembly から呼ばれ、IE がツールバーを見つけるための登録をします。RegisterAssembly がこのプロセスの
+        /// ビューに書いた CLSID キーを、32 bit と 64 bit の両方のビューへ写します。
+        /// </summary>
+        [ComRegisterFunction]
+        public static void Register(Type t) {
+            BandObjectAttribute attribute = (BandObjectAttribute)Attribute.GetCustomAttribute(t, typeof(BandObjectAttribute));
+            string guid = t.GUID.ToString("B");
+            using (RegistryKey clsid = Registry.ClassesRoot.CreateSubKey(@"CLSID\" + guid)) {
+                clsid.SetValue(null, attribute.Name);
+                clsid.SetValue("MenuText", attribute.Name);
+                clsid.SetValue("HelpText", attribute.HelpText);
+                if ((attribute.Style & BandObjectStyle.NoExplorer) != 0) {
+                    // エクスプローラーには読み込ませない
+                    clsid.SetValue("NoExplorer", "1");
+                }
+                foreach (RegSAM view in RegistryViews) {
+                    using (RegistryEx target = RegistryEx.ClassesRoot.CreateSubKey(@"CLSID\" + guid, view)) {
+                        target.CopySubKeyTreeFrom(clsid);
+                    }
+                }
+            }
+
+            if ((attribute.Style & BandObjectStyle.InternetExplorerToolBar) != 0) {
+                foreach (RegSAM view in RegistryViews) {
+                    using (RegistryEx toolbar = RegistryEx.LocalMachine.CreateSubKey(ToolbarKey, view)) {
+                        toolbar.SetValue(guid, attribute.Name);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// UnregisterAssembly から呼ばれ、Register が書いたものを両方のビューから消します。
+        /// </summary>
+        [ComUnregisterFunction]
+        public static void Unregister(Type t) {
+            string guid = t.GUID.ToString("B");
+            foreach (RegSAM view in RegistryViews) {
+                using (RegistryEx clsid = RegistryEx.ClassesRoot.OpenSubKey("CLSID", view | RegSAM.Write)) {
+                    if (clsid != null) {
+                        clsid.DeleteSubKeyTree(guid);
+                    }
+                }
+                using (RegistryEx toolbar = RegistryEx.LocalMachine.OpenSubKey(ToolbarKey, view | RegSAM.Write)) {
+                    if (toolbar != null) {
+                        toolbar.DeleteValue(guid);
+                    }
+                }
+            }
+        }
+
+        /// <summary>32 bit と 64 bit のレジストリビュー。32 bit の Windows では WOW64_64Key は無視されます。</summary>
+        private static readonly RegSAM[] RegistryViews = { RegSAM.WOW64_32Key, RegSAM.WOW64_64Key };
+
+        #endregion
 
         #region IObjectWithSite
 
