@@ -736,6 +736,8 @@ namespace DaldeVia.animate
         /// </summary>
         private void DrawString(Graphics g, string text, Rectangle rect)
         {
+            // The colours are drawn as they are: on the 32 bpp surfaces painted here the nearest
+            // colour is the colour itself, and Mono's GetNearestColor answers transparent black.
             if (Enabled)
             {
                 Color color = ForeColor;
