@@ -76,8 +76,7 @@ namespace SolraDex
 		/// </summary>
 		public EconomicData GetNearestContent()
 		{
-			DateTime now = DateTime.Now;
-			return Array.Find(this.GetAroundContents(), (data) => now <= data.DateTime);
+			return Nearest(this.GetAroundContents());
 		}
 
 		/// <summary>
@@ -87,10 +86,17 @@ namespace SolraDex
 		{
 			get
 			{
-				EconomicData nearest = this.GetNearestContent();
-				return nearest != null && 1 < Array.FindAll(this.GetAroundContents(),
+				EconomicData[] arounds = this.GetAroundContents();
+				EconomicData nearest = Nearest(arounds);
+				return nearest != null && 1 < Array.FindAll(arounds,
 					(data) => data.DateTime == nearest.DateTime).Length;
 			}
+		}
+
+		private static EconomicData Nearest(EconomicData[] arounds)
+		{
+			DateTime now = DateTime.Now;
+			return Array.Find(arounds, (data) => now <= data.DateTime);
 		}
 	}
 }
