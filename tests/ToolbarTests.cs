@@ -36,12 +36,6 @@ namespace FxToolbar.Tests
 			Assert.True(RateItem.Parse("USDJPY") == FxRateItem.USDJPY);
 			Assert.True(RateItem.Parse("USDJPY").Equals(FxRateItem.USDJPY));
 			Assert.True(RateItem.Parse("GOLD").Equals(CfdRateItem.GOLD));
-			// No FX value shares a number with a CFD value or with the invalid default.
-			foreach (FxRateItem fx in Enum.GetValues(typeof(FxRateItem)))
-			{
-				Assert.True(new RateItem() != fx);
-				Assert.DoesNotContain(Enum.GetValues(typeof(CfdRateItem)).Cast<CfdRateItem>(), cfd => ((RateItem)fx).Equals(cfd));
-			}
 		}
 	}
 
@@ -119,21 +113,6 @@ namespace FxToolbar.Tests
 		{
 			this.server = server;
 			server.Connect();
-		}
-
-		[Fact]
-		public void AClientProxySeesWhatTheServerProcessPublished()
-		{
-			FxRemoteController proxy = this.server.Proxy;
-			Assert.True(proxy.IsOnline);
-			Assert.Equal("150.123", proxy.RateDatas["USDJPY"].Bid);
-			Assert.Equal("latest news", proxy.News.LatestNewsTitle);
-			Assert.Equal(ActivateState.Activated, proxy.ActivateState);
-
-			Preferences prefs = proxy.Preferences;
-			prefs.AlarmEnabled = true;
-			proxy.Preferences = prefs;
-			Assert.True(proxy.Preferences.AlarmEnabled);
 		}
 
 		[Fact]

@@ -20,12 +20,6 @@ namespace IeHost
 		[STAThread]
 		public static void Main()
 		{
-			// What IE's setup records, and the toolbar reads to choose new-tab navigation.
-			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Internet Explorer"))
-			{
-				key.SetValue("version", "9.11.0.0");
-			}
-
 			Application.EnableVisualStyles();
 			using (BrowserWindow window = new BrowserWindow())
 			{
@@ -63,6 +57,11 @@ namespace IeHost
 
 		public BrowserWindow()
 		{
+			// What IE's setup records, and the toolbar reads to choose new-tab navigation.
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Internet Explorer"))
+			{
+				key.SetValue("version", "9.11.0.0");
+			}
 			this.Text = "IeHost";
 			// Below the news dialog, which slides in at the top right of the screen.
 			this.StartPosition = FormStartPosition.Manual;
