@@ -107,11 +107,8 @@ namespace FxToolbar.Tests
 	[Collection("connected")]
 	public class ConnectedToolbarTests
 	{
-		private readonly ConnectedServer server;
-
 		public ConnectedToolbarTests(ConnectedServer server)
 		{
-			this.server = server;
 			server.Connect();
 		}
 
