@@ -130,6 +130,12 @@ namespace FxToolbar.Tests
 			dialog.Close();
 			Assert.False(this.controller.NewsExpanded);
 			Broker.Pump(() => !dialog.Visible);
+			dialog.Owner.Close();
+			Application.DoEvents();
+			Assert.False(dialog.IsExpanded);
+
+			MethodInfo strip = typeof(FxNewsItemDlg).GetMethod("StripScripts", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.Equal("<p>a</p><img src=\"x.png\">b", strip.Invoke(dialog, new object[] { "<p>a</p><script>\nx();\n</script><img src=\"x.png\" onerror=\"x()\">b" }));
 		}
 	}
 

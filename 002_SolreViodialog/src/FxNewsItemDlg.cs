@@ -71,11 +71,17 @@ namespace SolreVio.dialog
 			}
 		}
 
-		protected override void OnClosing(CancelEventArgs e)
+		protected override void OnFormClosing(FormClosingEventArgs e)
 		{
-			e.Cancel = true;
-			this.Slide();
-			base.OnClosing(e);
+			if (e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
+				if (this.IsExpanded)
+				{
+					this.Slide();
+				}
+			}
+			base.OnFormClosing(e);
 		}
 
 		private void UpdateDescription()
@@ -92,6 +98,10 @@ namespace SolreVio.dialog
 				this.descriptionBrowser.DocumentText = 
 					string.Format(Properties.Resources.DescriptionFormat, desc, disclaimers);
 			}
+			else
+			{
+				this.descriptionBrowser.DocumentText = "";
+			}
 		}
 
 		private string EscapeHtml(string html)
@@ -105,7 +115,8 @@ namespace SolreVio.dialog
 		private string StripScripts(string html)
 		{
 			Regex regex = new Regex(@"<script[\s>].*?(?:</script\s*>|$)|" +
-				@"<style[\s>].*?(?:</style\s*>|\Z)", RegexOptions.IgnoreCase);
+				@"<style[\s>].*?(?:</style\s*>|\Z)|" +
+				@"(?<=<[^>]*)[\s/]on\w+\s*=\s*(?:""[^""]*""|'[^']*'|[^\s>]*)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			string old;
 			do
 			{

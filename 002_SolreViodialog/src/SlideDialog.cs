@@ -247,6 +247,7 @@ namespace SolreVio.dialog
 				this.Owner.Resize += this.owner_Resize;
 				this.Owner.Closed += this.owner_Closed;
 			}
+			base.OnLoad(e);
 		}
 
 		protected virtual void OnAnimationFinished(EventArgs e)
