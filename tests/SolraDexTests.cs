@@ -109,7 +109,7 @@ namespace FxToolbar.Tests
 				Line(now.AddHours(1), "（米）雇用統計"),
 				Line(now.AddDays(-3), "（米）古い指標"),
 				Line(now.AddHours(1), "（日）日銀会合"),
-				Line(now.AddHours(-1), "（欧）過去の指標"),
+				Line(DateTime.Today.AddHours(-12), "（欧）過去の指標"),
 				DateTime.Today.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) + " ***\t（英）時刻未定",
 				"\t（米）日付なし",
 				Line(DateTime.Today.AddDays(3), "（豪）先の指標"));
@@ -117,8 +117,8 @@ namespace FxToolbar.Tests
 
 			EconomicData[] arounds = calendar.GetAroundContents();
 			Assert.Equal(4, arounds.Length);
-			Assert.Equal("(英)時刻未定", arounds[0].Message);
-			Assert.Equal("(欧)過去の指標", arounds[1].Message);
+			Assert.Equal("(欧)過去の指標", arounds[0].Message);
+			Assert.Equal("(英)時刻未定", arounds[1].Message);
 			Assert.Equal("(日)日銀会合", arounds[2].Message);
 			Assert.Equal("(米)雇用統計", arounds[3].Message);
 
