@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using Microsoft.Win32;
 using SolraDex;
 using Xunit;
@@ -178,6 +180,14 @@ namespace FxToolbar.Tests
 				Assert.Equal(new DateTimeOffset(2026, 12, 13, 10, 30, 0, TimeSpan.FromHours(9)).LocalDateTime, news.LatestNewsItem.PubDate);
 
 				server.Set("/news.xml", string.Format(Feed, ""));
+				// The controller hands the news on by value, as a copy that remoting deserializes.
+				BinaryFormatter formatter = new BinaryFormatter();
+				using (MemoryStream stream = new MemoryStream())
+				{
+					formatter.Serialize(stream, news);
+					stream.Position = 0;
+					news = (RssNews)formatter.Deserialize(stream);
+				}
 				news.Read();
 				Assert.Empty(news.Items);
 				Assert.Null(news.LatestNewsItem);

@@ -168,6 +168,15 @@ namespace SolraDex
 		private System.Threading.ReaderWriterLock rwl = new System.Threading.ReaderWriterLock();
 
 		/// <summary>
+		/// デシリアライズではフィールドの初期化子が走らないため、ロックを作り直す
+		/// </summary>
+		[System.Runtime.Serialization.OnDeserialized]
+		private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+		{
+			this.rwl = new System.Threading.ReaderWriterLock();
+		}
+
+		/// <summary>
 		/// Login Cookies
 		/// </summary>
 		private CookieContainer loginCookies = new CookieContainer();
