@@ -218,6 +218,9 @@ namespace FxToolbar.Tests
 				Assert.True(this.server.Proxy.CanRingAlarm(false));
 				Broker.Pump(() => (bool)flash.GetType().GetProperty("IsRunning").GetValue(flash));
 				Assert.False(this.server.Proxy.CanRingAlarm(false));
+				// A tick that comes a second late, past the exact second, still finds the alarm.
+				Broker.Pump(() => DateTime.Now >= alarmAt.AddSeconds(1));
+				Assert.True((bool)typeof(Toolbar).GetMethod("CheckAlarm", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(toolbar, new object[] { new[] { 5 } }));
 			}
 			finally
 			{

@@ -350,8 +350,9 @@ namespace BandObjectsLib {
                             List<string> strings = new List<string>();
                             int startIndex = 0;
                             // Each '\0' ends one entry, and two in a row produce an empty string.
-                            while (startIndex < dataSize) {
-                                int idx = dataSize - startIndex;
+                            // dataSize はバイト数なので、文字数はその半分。
+                            while (startIndex < dataSize / 2) {
+                                int idx = dataSize / 2 - startIndex;
                                 int nextIndex = Array.FindIndex<char>(buffer, startIndex, idx, (c) => (c == '\0'));
                                 if (nextIndex == startIndex) {
                                     strings.Add(string.Empty);
@@ -630,8 +631,8 @@ namespace BandObjectsLib {
                     this.hkey = null;
                     break;
 
-                // This code is thrown as UnauthorizedAccessException rather than IOException.
-                case 206:
+                // ERROR_ACCESS_DENIED is thrown as UnauthorizedAccessException rather than IOException.
+                case 5:
                     throw new UnauthorizedAccessException(message);
             }
             throw new System.IO.IOException(message, errorCode);
@@ -662,12 +663,16 @@ namespace BandObjectsLib {
             // deleted.
             RegistryEx reg = this.OpenSubKey(subkey);
             if (reg != null) {
-                string[] names = reg.GetSubKeyNames();
-                foreach (var name in names) {
-                    reg.InternalDeleteSubKeyTree(name);
+                try {
+                    string[] names = reg.GetSubKeyNames();
+                    foreach (var name in names) {
+                        reg.InternalDeleteSubKeyTree(name);
+                    }
+                }
+                finally {
+                    reg.Close();
                 }
                 // this.DeleteSubKey(subkey) は再帰的に削除できないので削除してから除去する。
-                reg.Close();
                 this.InternalDeleteSubKey(subkey);
             }
 
@@ -686,7 +691,7 @@ namespace BandObjectsLib {
                 object value;
                 RegistryValueKind valueKind;
                 foreach (var name in from.GetValueNames()) {
-                    value = from.GetValue(name);
+                    value = from.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                     valueKind = from.GetValueKind(name);
                     to.SetValue(name, value, valueKind);
                 }

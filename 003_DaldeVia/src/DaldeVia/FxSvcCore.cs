@@ -96,7 +96,14 @@ namespace DaldeVia
     /// <summary>
     /// Returns a copy, so callers can iterate while toolbars are added or removed.
     /// </summary>
-    public FxToolbar[] FxToolbars => this.toolbars.ToArray();
+    public FxToolbar[] FxToolbars
+    {
+      get
+      {
+        lock (this.toolbars)
+          return this.toolbars.ToArray();
+      }
+    }
 
     public FxToolbar ViewedFxToolbar
     {
@@ -298,8 +305,8 @@ namespace DaldeVia
     {
       get
       {
-        WindowsIdentity current = WindowsIdentity.GetCurrent();
-        return new WindowsPrincipal(current).IsInRole("BUILTIN\\Administrators");
+        using (WindowsIdentity current = WindowsIdentity.GetCurrent())
+          return new WindowsPrincipal(current).IsInRole("BUILTIN\\Administrators");
       }
     }
 

@@ -278,6 +278,7 @@ namespace DaldeVia
                     const string subKey = "Software\\Microsoft\\Internet Explorer";
                     RegistryKey regKey = Registry.LocalMachine.OpenSubKey(subKey);
                     string version = regKey.GetValue("version") as string;
+                    regKey.Close();
                     if (version != null)
                     {
                         // "."以下を無視
@@ -786,7 +787,7 @@ namespace DaldeVia
         }
 
         /// <summary>
-        /// ローカルの指標発表データを取得し、設定した発表時刻の N 分前ちょうどなら、true を返す。
+        /// ローカルの指標発表データを取得し、設定した発表時刻の N 分前ちょうど（またはその 1 秒後）なら、true を返す。
         /// </summary>
         /// <param name="alarms"></param>
         /// <returns></returns>
@@ -805,10 +806,11 @@ namespace DaldeVia
                 {
                     // 発表時刻のN分前をチェックする
                     TimeSpan span = contents.DateTime - now;
-                    // A match needs an exact whole number of minutes. For an event at 10:30:00 and
-                    // an alarm of 5, this fires only when now is 10:25:00. Any other second in
-                    // that minute does not match.
-                    if (span.TotalMinutes == alarm)
+                    // A drifting tick can skip the exact second, so the second after it matches
+                    // too. For an event at 10:30:00 and an alarm of 5, this fires when now is
+                    // 10:25:00 or 10:25:01; the server lets only one of the two ring.
+                    TimeSpan late = TimeSpan.FromMinutes(alarm) - span;
+                    if (TimeSpan.Zero <= late && late.TotalMilliseconds < 2 * EventInterval)
                     {
                         return true;
                     }
@@ -986,7 +988,7 @@ namespace DaldeVia
 
                 using (PreferenceDlg dlg = new PreferenceDlg())
                 {
-                    dlg.Location = this.PointToScreen(this.Location);
+                    dlg.Location = this.PointToScreen(Point.Empty);
                     dlg.ShowEconomicCalendar = preferences.ShowEconomicCalendar;
                     dlg.ShowFxNews = preferences.ShowFxNews;
                     dlg.ShowRateIcon = preferences.ShowRateIcon;
@@ -1088,9 +1090,9 @@ namespace DaldeVia
             var mi = sender as ToolStripItem;
             if (mi != null && mi.Tag is string)
             {
-                // The tag is wrapped in double quotes for an exact-phrase search, then escaped for
-                // the URL.
-                var quote = Uri.EscapeUriString("\"" + ((string)mi.Tag) + "\"");
+                // The tag is wrapped in double quotes for an exact-phrase search, then escaped as
+                // query data, so '&', '#' and '+' stay part of the phrase.
+                var quote = Uri.EscapeDataString("\"" + ((string)mi.Tag) + "\"");
                 var calserch = Resources.CALENDAR_SEARCH_URL + quote;
                 OpenWebPage(calserch, true);
             }

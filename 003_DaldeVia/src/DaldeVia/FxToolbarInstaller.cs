@@ -477,6 +477,7 @@ namespace DaldeVia
             // Blocks until ngen exits; the exit code is not read, so an ngen failure raises
             // nothing here.
             ps.WaitForExit();
+            ps.Close();
         }
 
         private enum NgenCommand

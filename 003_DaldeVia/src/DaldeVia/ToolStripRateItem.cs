@@ -251,8 +251,7 @@ namespace DaldeVia
 
         /// <summary>
         /// Runs just before the dropdown opens. The header items have no Tag and are skipped, as is
-        /// the separator that the "-" header becomes. A null rate entry throws here, and the
-        /// refresh stops at that item.
+        /// the separator that the "-" header becomes.
         /// </summary>
         private void UpdateDropDownItems()
         {
@@ -262,9 +261,9 @@ namespace DaldeVia
                 {
                     RateItem tag = (RateItem)item.Tag;
                     RateData data = FxSvcCore.Instance.RateDatas[tag.ToString()];
-                    item.Text = String.Format(MenuItemFormat, tag.ToLabelString(), data.Bid, data.Ask);
-                    // Equality compares only the stored integer, so exactly one item is checked
-                    // unless two enum values share a number.
+                    // An item without an entry in the rate table shows its label alone.
+                    item.Text = (data == null) ? tag.ToLabelString() : String.Format(MenuItemFormat, tag.ToLabelString(), data.Bid, data.Ask);
+                    // Equality compares the integer and its enum, so exactly one item is checked.
                     item.Checked = this.SelectedRate.Equals(item.Tag);
                 }
             }
@@ -409,23 +408,23 @@ namespace DaldeVia
             }
 
             /// <summary>
-            /// Compares only the stored integer and ignores IsFx and IsCfd. Raw FxRateItem and
-            /// CfdRateItem values are also accepted. GetHashCode returns the same integer, so it
-            /// agrees with Equals.
+            /// Compares the stored integer and which enum it came from, so an FX and a CFD item
+            /// with the same number differ. Raw FxRateItem and CfdRateItem values are also
+            /// accepted. GetHashCode returns the integer, so it agrees with Equals.
             /// </summary>
             public override bool Equals(object obj)
             {
                 if (obj is RateItem)
                 {
-                    return this.value == ((RateItem)obj).value;
+                    return this == (RateItem)obj;
                 }
                 else if (obj is FxRateItem)
                 {
-                    return this.value == (int)((FxRateItem)obj);
+                    return this.IsFx && this.value == (int)((FxRateItem)obj);
                 }
                 else if (obj is CfdRateItem)
                 {
-                    return this.value == (int)((CfdRateItem)obj);
+                    return this.IsCfd && this.value == (int)((CfdRateItem)obj);
                 }
                 return false;
             }
@@ -473,12 +472,12 @@ namespace DaldeVia
 
             public static bool operator ==(RateItem a, RateItem b)
             {
-                return a.value == b.value;
+                return a.value == b.value && a.IsFx == b.IsFx && a.IsCfd == b.IsCfd;
             }
 
             public static bool operator !=(RateItem a, RateItem b)
             {
-                return a.value != b.value;
+                return !(a == b);
             }
 
         }

@@ -816,13 +816,13 @@ namespace DaldeVia.animate
                     *int2_ptr = long_value;
                     int2_ptr++;
                 }
-                // For even widths, the pixel just before the pointer is written again with the
-                // single-pixel value.
-                if (width % 2 == 0)
+                // For odd widths, the last pixel of the row is written with the single-pixel
+                // value, and the next row starts after it.
+                if (width % 2 != 0)
                 {
                     int* int_ptr = (int*)int2_ptr;
-                    int_ptr--;
                     int_ptr[0] = int_value;
+                    int2_ptr = (long*)(int_ptr + 1);
                 }
             }
 
@@ -1081,6 +1081,10 @@ namespace DaldeVia.animate
                 // exactly Width by Height, so a stale size cannot be reused.
                 if (_bufferBitmap == null || _bufferBitmap.Size != Size)
                 {
+                    if (_bufferBitmap != null)
+                    {
+                        _bufferBitmap.Dispose();
+                    }
                     _bufferBitmap = new Bitmap(this.Width, this.Height, PixelFormat.Format32bppArgb);
                 }
                 PaintTo(_bufferBitmap);
