@@ -1,6 +1,5 @@
 using SolraDex;
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
