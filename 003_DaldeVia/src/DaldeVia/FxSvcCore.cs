@@ -12,7 +12,6 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 
-#nullable disable
 namespace DaldeVia
 {
   internal sealed class FxSvcCore : IDisposable
@@ -32,41 +31,12 @@ namespace DaldeVia
     private bool isLoggedIn;
     private Thread connectingThread;
     private bool terminating;
-    private EventHandler serverConnected;
 
-    public event EventHandler ServerConnected
-    {
-      // Lock-free subscribe. It retries if another thread changed the delegate between the read
-      // and the swap.
-      add
-      {
-        EventHandler eventHandler1 = this.serverConnected;
-        EventHandler eventHandler2;
-        do
-        {
-          eventHandler2 = eventHandler1;
-          EventHandler eventHandler3 = (EventHandler) Delegate.Combine((Delegate) eventHandler2, (Delegate) value);
-          eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.serverConnected, eventHandler3, eventHandler2);
-        }
-        while (eventHandler1 != eventHandler2);
-      }
-      remove
-      {
-        EventHandler eventHandler1 = this.serverConnected;
-        EventHandler eventHandler2;
-        do
-        {
-          eventHandler2 = eventHandler1;
-          EventHandler eventHandler3 = (EventHandler) Delegate.Remove((Delegate) eventHandler2, (Delegate) value);
-          eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.serverConnected, eventHandler3, eventHandler2);
-        }
-        while (eventHandler1 != eventHandler2);
-      }
-    }
+    public event EventHandler ServerConnected;
 
     public static string FxServerProcessName
     {
-      get => Path.GetFileNameWithoutExtension("SolreVio.exe");
+      get => Path.GetFileNameWithoutExtension(FxServerFileName);
     }
 
     public static string FxServerFilePath
@@ -74,7 +44,7 @@ namespace DaldeVia
       get
       {
         string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-        return Path.Combine(directoryName, "SolreVio.exe");
+        return Path.Combine(directoryName, FxServerFileName);
       }
     }
 
@@ -83,7 +53,7 @@ namespace DaldeVia
       get
       {
         string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-        return Path.Combine(directoryName, "Uninstall.exe");
+        return Path.Combine(directoryName, UninstallerFileName);
       }
     }
 
@@ -198,7 +168,7 @@ namespace DaldeVia
             {
               toolbar.IsLoggedIn = value;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
           }
@@ -337,9 +307,9 @@ namespace DaldeVia
     {
       if (this.connectingThread != null && this.connectingThread.IsAlive)
         this.connectingThread.Abort();
-      this.connectingThread = (Thread) null;
+      this.connectingThread = null;
       this.UnregisterClientChannel();
-      this.controller = (FxRemoteController) null;
+      this.controller = null;
     }
 
     /// <summary>
@@ -353,7 +323,7 @@ namespace DaldeVia
           return;
         using (SoundPlayer soundPlayer = new SoundPlayer())
         {
-          soundPlayer.Stream = (Stream) Properties.Resources.notify1st;
+          soundPlayer.Stream = Properties.Resources.notify1st;
           soundPlayer.Play();
         }
       }
@@ -426,12 +396,12 @@ namespace DaldeVia
     {
       if (this.clientChannel != null)
         return;
-      TcpClientChannel clientChannel = new TcpClientChannel((System.Collections.IDictionary) new System.Collections.Generic.Dictionary<string, object>()
+      TcpClientChannel clientChannel = new TcpClientChannel(new System.Collections.Generic.Dictionary<string, object>()
       {
-        ["name"] = (object) "",
-        ["timeout"] = (object) timeout
-      }, (IClientChannelSinkProvider) null);
-      ChannelServices.RegisterChannel((IChannel) clientChannel, typeof (ISecurableChannel).IsInstanceOfType((object) clientChannel));
+        ["name"] = "",
+        ["timeout"] = timeout
+      }, null);
+      ChannelServices.RegisterChannel(clientChannel, typeof (ISecurableChannel).IsInstanceOfType(clientChannel));
       this.clientChannel = clientChannel;
     }
 
@@ -441,12 +411,12 @@ namespace DaldeVia
         return;
       try
       {
-        ChannelServices.UnregisterChannel((IChannel) this.clientChannel);
+        ChannelServices.UnregisterChannel(this.clientChannel);
       }
       catch
       {
       }
-      this.clientChannel = (TcpClientChannel) null;
+      this.clientChannel = null;
     }
 
     /// <summary>
@@ -491,36 +461,36 @@ namespace DaldeVia
     /// </summary>
     private void ConnectingThread()
     {
-      int millisecondsTimeout = 5000;
+      int millisecondsTimeout = MinTryConnectInterval;
       while (true)
       {
         try
         {
-          this.InternalConnectToServer(1000L);
+          this.InternalConnectToServer(DefaultConnectionTimeout);
           break;
         }
-        catch (ThreadAbortException ex)
+        catch (ThreadAbortException)
         {
           throw;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
         }
         Thread.Sleep(millisecondsTimeout);
-        millisecondsTimeout = Math.Min(60000, millisecondsTimeout * 2);
+        millisecondsTimeout = Math.Min(MaxTryConnectInterval, millisecondsTimeout * TryConnectIntervalPower);
       }
       try
       {
         // Raised on the connecting thread, not the UI thread. A handler's exception is swallowed
         // so it cannot restart the loop.
-        if (this.serverConnected != null)
-          this.serverConnected((object) this, EventArgs.Empty);
+        if (this.ServerConnected != null)
+          this.ServerConnected(this, EventArgs.Empty);
       }
-      catch (ThreadAbortException ex)
+      catch (ThreadAbortException)
       {
         throw;
       }
-      catch (Exception ex)
+      catch (Exception)
       {
       }
     }
