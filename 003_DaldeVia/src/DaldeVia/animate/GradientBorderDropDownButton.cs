@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
@@ -14,39 +12,8 @@ namespace DaldeVia.animate
         GradientBorderInnerColorAnimator _innerColorAnimator;
         GradientBorderWidthAnimator _borderWidthAnimator;
         ControlForeColorAnimator _foreColorAnimator;
-        EventHandler _innerColorChanged;
 
-        public event System.EventHandler InnerColorChanged
-        {
-            add
-            {
-                // The add and remove accessors retry the compare-exchange until no other thread
-                // has replaced the handler list between the read and the swap, so concurrent
-                // subscriptions are not lost.
-                EventHandler eventHandler = _innerColorChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _innerColorChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _innerColorChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _innerColorChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
+        public event System.EventHandler InnerColorChanged;
 
         public void SetInnerColorChangedHandler(EventHandler handler)
         {
@@ -58,305 +25,25 @@ namespace DaldeVia.animate
             InnerColorChanged -= handler;
         }
 
-        private EventHandler _borderWidthChanged;
+        public event EventHandler BorderWidthChanged;
 
-        public event EventHandler BorderWidthChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _borderWidthChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _borderWidthChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _borderWidthChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _borderWidthChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
+        public event EventHandler AutoUpdateInteriorColorsChanged;
 
-        private EventHandler _autoUpdateInteriorColorsChanged;
+        public event EventHandler InnerAreaClick;
 
-        public event EventHandler AutoUpdateInteriorColorsChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _autoUpdateInteriorColorsChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _autoUpdateInteriorColorsChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _autoUpdateInteriorColorsChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _autoUpdateInteriorColorsChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
+        public event EventHandler AnimationStarted;
 
-        private EventHandler _innerAreaClick;
+        public event EventHandler AnimationFinished;
 
-        public event EventHandler InnerAreaClick
-        {
-            add
-            {
-                EventHandler eventHandler = _innerAreaClick;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _innerAreaClick, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _innerAreaClick;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _innerAreaClick, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
+        public event EventHandler IsFocusedChanged;
 
-        private EventHandler _animationStarted;
+        public event EventHandler IsAnimationEnabledChanged;
 
-        public event EventHandler AnimationStarted
-        {
-            add
-            {
-                EventHandler eventHandler = _animationStarted;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationStarted, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _animationStarted;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationStarted, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
+        public event EventHandler AnimationSettingsChanged;
 
-        private EventHandler _animationFinished;
+        public event EventHandler AnimationStepSizeChanged;
 
-        public event EventHandler AnimationFinished
-        {
-            add
-            {
-                EventHandler eventHandler = _animationFinished;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationFinished, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _animationFinished;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationFinished, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
-        private EventHandler _isFocusedChanged;
-
-        public event EventHandler IsFocusedChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _isFocusedChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _isFocusedChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _isFocusedChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _isFocusedChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
-        private EventHandler _isAnimationEnabledChanged;
-
-        public event EventHandler IsAnimationEnabledChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _isAnimationEnabledChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _isAnimationEnabledChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _isAnimationEnabledChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _isAnimationEnabledChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
-        private EventHandler _animationSettingsChanged;
-
-        public event EventHandler AnimationSettingsChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _animationSettingsChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationSettingsChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _animationSettingsChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationSettingsChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
-        private EventHandler _animationStepSizeChanged;
-
-        public event EventHandler AnimationStepSizeChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _animationStepSizeChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationStepSizeChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _animationStepSizeChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationStepSizeChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-
-        private EventHandler _animationIntervallChanged;
-
-        public event EventHandler AnimationIntervallChanged
-        {
-            add
-            {
-                EventHandler eventHandler = _animationIntervallChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationIntervallChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler eventHandler = _animationIntervallChanged;
-                EventHandler eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler>(ref _animationIntervallChanged, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
+        public event EventHandler AnimationIntervallChanged;
 
         private const int DEFAULT_BORDER_WIDTH = 20;
 
@@ -380,7 +67,7 @@ namespace DaldeVia.animate
 
         private bool _bitmapInvalid = true;
 
-        private int _borderWidth = 20;
+        private int _borderWidth = DEFAULT_BORDER_WIDTH;
 
         private StringFormat _stringFormat;
 
@@ -551,26 +238,26 @@ namespace DaldeVia.animate
 
         protected void OnInnerColorChanged(EventArgs eventArgs)
         {
-            if (_innerColorChanged != null)
-                _innerColorChanged(this, eventArgs);
+            if (InnerColorChanged != null)
+                InnerColorChanged(this, eventArgs);
         }
 
         protected void OnBorderWidthChanged(EventArgs eventArgs)
         {
-            if (_borderWidthChanged != null)
-                _borderWidthChanged(this, eventArgs);
+            if (BorderWidthChanged != null)
+                BorderWidthChanged(this, eventArgs);
         }
 
         protected void OnAutoUpdateInteriorColorsChanged(EventArgs eventArgs)
         {
-            if (_autoUpdateInteriorColorsChanged != null)
-                _autoUpdateInteriorColorsChanged(this, eventArgs);
+            if (AutoUpdateInteriorColorsChanged != null)
+                AutoUpdateInteriorColorsChanged(this, eventArgs);
         }
 
         protected void OnInnerAreaClick(EventArgs eventArgs)
         {
-            if (_innerAreaClick != null)
-                _innerAreaClick(this, eventArgs);
+            if (InnerAreaClick != null)
+                InnerAreaClick(this, eventArgs);
         }
 
         protected virtual Color DefaultInnerColor
@@ -597,44 +284,44 @@ namespace DaldeVia.animate
 
         protected virtual void OnAnimationStarted(EventArgs eventArgs)
         {
-            if (_animationStarted != null)
-                _animationStarted(this, eventArgs);
+            if (AnimationStarted != null)
+                AnimationStarted(this, eventArgs);
         }
 
         protected virtual void OnAnimationFinished(EventArgs eventArgs)
         {
-            if (_animationFinished != null)
-                _animationFinished(this, eventArgs);
+            if (AnimationFinished != null)
+                AnimationFinished(this, eventArgs);
         }
 
         protected virtual void OnIsFocusedChanged(EventArgs eventArgs)
         {
-            if (_isFocusedChanged != null)
-                _isFocusedChanged(this, eventArgs);
+            if (IsFocusedChanged != null)
+                IsFocusedChanged(this, eventArgs);
         }
 
         protected virtual void OnIsAnimationEnabledChanged(EventArgs eventArgs)
         {
-            if (_isAnimationEnabledChanged != null)
-                _isAnimationEnabledChanged(this, eventArgs);
+            if (IsAnimationEnabledChanged != null)
+                IsAnimationEnabledChanged(this, eventArgs);
         }
 
         protected virtual void OnAnimationSettingsChanged(EventArgs eventArgs)
         {
-            if (_animationSettingsChanged != null)
-                _animationSettingsChanged(this, eventArgs);
+            if (AnimationSettingsChanged != null)
+                AnimationSettingsChanged(this, eventArgs);
         }
 
         protected virtual void OnAnimationStepSizeChanged(EventArgs eventArgs)
         {
-            if (_animationStepSizeChanged != null)
-                _animationStepSizeChanged(this, eventArgs);
+            if (AnimationStepSizeChanged != null)
+                AnimationStepSizeChanged(this, eventArgs);
         }
 
         protected virtual void OnAnimationIntervallChanged(EventArgs eventArgs)
         {
-            if (_animationIntervallChanged != null)
-                _animationIntervallChanged(this, eventArgs);
+            if (AnimationIntervallChanged != null)
+                AnimationIntervallChanged(this, eventArgs);
         }
 
         private StringFormat StringFormat
@@ -657,8 +344,7 @@ namespace DaldeVia.animate
         /// </summary>
         private String GetFitInWidthString(Graphics g, Font font, String s, float width)
         {
-            SizeF size = g.MeasureString(s, font);
-            float stringWidth = size.Width;
+            float stringWidth = g.MeasureString(s, font).Width;
             while (width < stringWidth && 0 < s.Length)
             {
                 s = s.Remove(s.Length - 1);
@@ -703,12 +389,8 @@ namespace DaldeVia.animate
             // format, while the suffix stays whole.
             if (!String.IsNullOrEmpty(PostText))
             {
-                SizeF size = g.MeasureString(Text + PostText, Font, rect.Width, StringFormat);
-                float width = size.Width;
-                if (rect.Width < width)
+                if (rect.Width < g.MeasureString(Text + PostText, Font, rect.Width, StringFormat).Width)
                 {
-                    SizeF preSize = g.MeasureString(Text.TrimEnd(), Font, rect.Width, StringFormat);
-
                     SizeF postSize = g.MeasureString(PostText.TrimStart(), Font, rect.Width, StringFormat);
                     float postWidth = (float)Math.Ceiling(postSize.Width);
 
@@ -740,16 +422,14 @@ namespace DaldeVia.animate
             // colour is the colour itself, and Mono's GetNearestColor answers transparent black.
             if (Enabled)
             {
-                Color color = ForeColor;
-                using (Brush brush = new SolidBrush(color))
+                using (Brush brush = new SolidBrush(ForeColor))
                 {
                     g.DrawString(text, Font, brush, rect, StringFormat);
                 }
             }
             else
             {
-                Color color = InnerColor;
-                ControlPaint.DrawStringDisabled(g, text, Font, color, rect, StringFormat);
+                ControlPaint.DrawStringDisabled(g, text, Font, InnerColor, rect, StringFormat);
             }
         }
 
