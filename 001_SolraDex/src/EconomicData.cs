@@ -55,7 +55,7 @@ namespace SolraDex{
         /// <returns>ツールチップ用表示</returns>
         public string ToShortString()
         {
-            if (asterflg) return string.Format("***  {1}", (object)dateTime??"", message);
+            if (asterflg) return string.Format("***  {0}", message);
             else return string.Format("{0:H:mm}{1}", (object)dateTime ?? "", message);
         }
 		/// <summary>

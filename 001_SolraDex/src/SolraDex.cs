@@ -6,8 +6,6 @@ using System.Net;
 
 namespace SolraDex
 {
-#pragma warning disable CS0169
-
 	/********** News ***********/
 
 	#region RssNews.cs
@@ -861,5 +859,4 @@ namespace SolraDex
 		#endregion
 	}
 	#endregion
-#pragma warning restore CS0169
 }

@@ -22,7 +22,7 @@ namespace SolreVio.dialog
         }
 
         /// <summary>
-        /// Provides a native representation of a window to allow it to receeieve callbacks.
+        /// Provides a native representation of a window to allow it to receive callbacks.
         /// </summary>
         private class DraggableWindow : NativeWindow, IDisposable
         {
@@ -53,16 +53,16 @@ namespace SolreVio.dialog
             }
 
             /// <summary>
-            /// Enables WM_NCHITTEST events to report curser position as if it were over the window title bar.
+            /// Enables WM_NCHITTEST events to report cursor position as if it were over the window title bar.
             /// </summary>
             protected override void WndProc(ref Message m)
             {
                 // Every hit test is answered as the title bar, so a press anywhere starts the
                 // system's own window move. Borders and caption buttons then report the caption
                 // too, so they no longer resize or act as buttons.
-                if (FormDraggable.DraggableWindow.WM_NCHITTEST == m.Msg)
+                if (WM_NCHITTEST == m.Msg)
                 {
-                    m.Result= (IntPtr)FormDraggable.DraggableWindow.HT_CAPTION;
+                    m.Result= (IntPtr)HT_CAPTION;
                     return;
                 }
                 // All other messages must reach the default handling, or the window would stop

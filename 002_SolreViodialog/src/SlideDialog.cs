@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 
@@ -81,121 +78,13 @@ namespace SolreVio.dialog
 			set => slideOffset = value;
 		}
 
-		private EventHandler animationFinishedDelegate;
-		public event EventHandler AnimationFinished
-		{
-			add
-			{
-				EventHandler d = this.animationFinishedDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.animationFinishedDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-			remove
-			{
-				EventHandler d = this.animationFinishedDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.animationFinishedDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-		}
+		public event EventHandler AnimationFinished;
 
-		private EventHandler expandChangeDelegate;
-		public event EventHandler ExpandChanged
-		{
-			add
-			{
-				EventHandler d = this.expandChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.expandChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-			remove
-			{
-				EventHandler d = this.expandChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.expandChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-		}
+		public event EventHandler ExpandChanged;
 
-		private EventHandler slideDirectionChangeDelegate;
-		public event EventHandler SlideDirectionChanged
-		{
-			add
-			{
-				EventHandler d = this.slideDirectionChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.slideDirectionChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-			remove
-			{
-				EventHandler d = this.slideDirectionChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.slideDirectionChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-		}
+		public event EventHandler SlideDirectionChanged;
 
-		private EventHandler slideStepChangeDelegate;
-		public event EventHandler SlideStepChanged
-		{
-			add
-			{
-				EventHandler d = this.slideStepChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.slideStepChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-			remove
-			{
-				EventHandler d = this.slideStepChangeDelegate;
-				EventHandler eventHandler;
-				do
-				{
-					eventHandler = d;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler, value);
-					d = Interlocked.CompareExchange<EventHandler>(ref this.slideStepChangeDelegate, value2, eventHandler);
-				}
-				while (d != eventHandler);
-			}
-		}
+		public event EventHandler SlideStepChanged;
 
 		[Browsable(false)]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -252,33 +141,33 @@ namespace SolreVio.dialog
 
 		protected virtual void OnAnimationFinished(EventArgs e)
 		{
-			if (this.animationFinishedDelegate != null)
+			if (this.AnimationFinished != null)
 			{
-				this.animationFinishedDelegate(this, EventArgs.Empty);
+				this.AnimationFinished(this, EventArgs.Empty);
 			}
 		}
 
 		protected virtual void OnExpandChanged(EventArgs e)
 		{
-			if (this.expandChangeDelegate != null)
+			if (this.ExpandChanged != null)
 			{
-				this.expandChangeDelegate(this, e);
+				this.ExpandChanged(this, e);
 			}
 		}
 
 		protected virtual void OnSlideDirectionChanged(EventArgs e)
 		{
-			if (this.slideDirectionChangeDelegate != null)
+			if (this.SlideDirectionChanged != null)
 			{
-				this.slideDirectionChangeDelegate(this, e);
+				this.SlideDirectionChanged(this, e);
 			}
 		}
 
 		protected virtual void OnSlideStepChanged(EventArgs e)
 		{
-			if (this.slideStepChangeDelegate != null)
+			if (this.SlideStepChanged != null)
 			{
-				this.slideStepChangeDelegate(this, e);
+				this.SlideStepChanged(this, e);
 			}
 		}
 
