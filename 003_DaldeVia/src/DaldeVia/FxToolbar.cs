@@ -64,7 +64,7 @@ namespace DaldeVia
                         // ApplicationData パス取得
                         string appDataPath = System.IO.Path.Combine(Win32.LocalLowApplicationData, "ZENMELIO");
 
-                        // ApplicationData フォルダがまだ未ynデータの場合は新規ynする
+                        // ApplicationData フォルダがまだ無い場合は新規作成する
                         if (!System.IO.Directory.Exists(appDataPath))
                         {
                             System.IO.Directory.CreateDirectory(appDataPath);
@@ -251,7 +251,7 @@ namespace DaldeVia
         /// <summary>
         /// 現在ログインしているかどうかを取得する。
         /// </summary>
-        /// <value>Ifthis instance is logged.</value>
+        /// <value>If this instance is logged in.</value>
         private bool InternalIsLoggedIn
         {
             get
@@ -290,7 +290,7 @@ namespace DaldeVia
                         }
 
                         // バージョン番号として登録
-                        if (int.TryParse(version.ToString(), out this.ieVersion))
+                        if (int.TryParse(version, out this.ieVersion))
                         {
                             return this.ieVersion;
                         }
@@ -517,7 +517,7 @@ namespace DaldeVia
             this.calendarDropDownButton.Enabled = online;
 
             // FXレート表示
-            this.UpdateEconomicCalendar(); // 経済カレンダーが contemt を持っているので先に反映する。
+            this.UpdateEconomicCalendar(); // 経済カレンダーが content を持っているので先に反映する。
             foreach (var item in this.rateItems)
             {
                 item.Enabled = online;
@@ -567,7 +567,7 @@ namespace DaldeVia
                     // secure attributes plus a comma. The last cookie gets them appended. For
                     // example, "a=1; b=2" becomes "a=1;domain=.fxbroker.example;secure,
                     // b=2;domain=.fxbroker.example;secure".
-                    cookieText = cookieText.Replace(";", ";domain=.fxbroker.example;secure,") + ";" + LoginCookieAttribute;
+                    cookieText = cookieText.Replace(";", ";" + LoginCookieAttribute + ",") + ";" + LoginCookieAttribute;
                     CookieContainer loginCookie = new CookieContainer();
                     loginCookie.SetCookies(new System.Uri(LoginCookieUrl), cookieText);
                     FxSvcCore.Instance.LoginCookies = loginCookie;
@@ -601,7 +601,7 @@ namespace DaldeVia
             {
                 // Versions below 7, including the -1 failure value, get the new-window flag
                 // instead of the new-tab flag.
-                flags = (this.IEVersion < 7 ? (object)navOpenInNewWindow : (object)navOpenInNewTab);
+                flags = (this.IEVersion < 7 ? navOpenInNewWindow : navOpenInNewTab);
             }
             object nullObj = null;
             this.Explorer.Navigate2(ref obj, ref flags, ref nullObj, ref nullObj, ref nullObj);
@@ -896,15 +896,15 @@ namespace DaldeVia
         }
 
         /// <summary>
-        /// サーバfrom情報の取得用タイマーを停止する
+        /// サーバーからの情報の取得用タイマーを停止する
         /// </summary>
         private void StopIntervalTimer()
         {
             if (this.intervalTimer != null)
             {
-                // -1 is Timeout.Infinite for both the due time and the period, which stops further
-                // callbacks without disposing the timer.
-                this.intervalTimer.Change(-1, -1);
+                // Infinite for both the due time and the period stops further callbacks without
+                // disposing the timer.
+                this.intervalTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
@@ -1093,8 +1093,8 @@ namespace DaldeVia
                 // The tag is wrapped in double quotes for an exact-phrase search, then escaped as
                 // query data, so '&', '#' and '+' stay part of the phrase.
                 var quote = Uri.EscapeDataString("\"" + ((string)mi.Tag) + "\"");
-                var calserch = Resources.CALENDAR_SEARCH_URL + quote;
-                OpenWebPage(calserch, true);
+                var searchURL = Resources.CALENDAR_SEARCH_URL + quote;
+                OpenWebPage(searchURL, true);
             }
         }
 

@@ -29,7 +29,7 @@ namespace DaldeVia
         private const string REG_LMConfigRoot = @"SOFTWARE\ZENMELIO";
         private const string REG_LMConfig = @"SOFTWARE\ZENMELIO\DaldeVia";
 
-        // IE¡Extension
+        // IE の Extension
         // http://msdn.microsoft.com/ja-jp/library/ms688226%28VS.85%29.aspx
         private const Int32 ExtSettings_Flags_Enabled = 0;
 
@@ -248,8 +248,8 @@ namespace DaldeVia
         /// <summary>ツールバー専用のローカルマシンコンフィグレーションを削除します</summary>
         private void UnregisterConfig()
         {
-            string uninstededId = Context.Parameters["productcode"];
-            if (string.IsNullOrEmpty(uninstededId))
+            string uninstalledId = Context.Parameters["productcode"];
+            if (string.IsNullOrEmpty(uninstalledId))
             {
                 throw new InvalidOperationException("productcode not found.");
             }
@@ -261,7 +261,7 @@ namespace DaldeVia
                     string installedId = (string)rkLeaf.GetValue("Installed", "");
                     // Removes the value only if it still names this product; an id written by a
                     // later install is kept. The comparison ignores case.
-                    if (installedId.ToLower() == uninstededId.ToLower())
+                    if (installedId.ToLower() == uninstalledId.ToLower())
                     {
                         rkLeaf.DeleteValue("Installed", false);
                     }
@@ -354,8 +354,8 @@ namespace DaldeVia
                 }
             }
 
-            string UpString = typeof(FxToolbar).GUID.ToString("B");
-            string CSAToolbarKey = @"Software\Microsoft\Windows\CurrentVersion\Ext\Settings\" + UpString;
+            string toolbarClsid = typeof(FxToolbar).GUID.ToString("B");
+            string CSAToolbarKey = REG_ExtSettings + "\\" + toolbarClsid;
             using (RegistryKey rkCSA = rkUser.OpenSubKey(CSAToolbarKey, true))
             {
                 // Only existing Ext\Settings entries are updated; nothing is created for users who
@@ -437,21 +437,21 @@ namespace DaldeVia
                     }
                 }
 
-                // インストロール_コマンド
+                // インストール コマンド
                 if (command == NgenCommand.Install)
                 {
                     // http://msdn.microsoft.com/ja-jp/library/6t9t5wcf(v=VS.80).aspx
                     // queue の 2（CPU の負荷が低いときに実行、低使用率の NGEN 対象ファイル向け）を指定する
                     RunNgenInternal(ngenPath, "install \"" + target + "\" /queue:2");
                 }
-                // アンインストロール_コマンド
+                // アンインストール コマンド
                 else
                 {
                     RunNgenInternal(ngenPath, "uninstall \"" + target + "\"");
                 }
             }
 
-            // インストロール_コマンド
+            // インストール コマンド
             if (command == NgenCommand.Install)
             {
                 // queue に応じたターゲットの NGEN 先行イメージ作成処理を行う（ペンディングキューを整理し）
