@@ -17,7 +17,7 @@ using Toolbar = DaldeVia.FxToolbar;
 namespace FxToolbar.Tests
 {
 	/// <summary>
-	/// Each toolbar job from the browser stand-in's own start, against a real SolreVio process.
+	/// What the toolbar does, from the browser stand-in's own start, against a real SolreVio process.
 	/// </summary>
 	[Collection("connected")]
 	public class BrowserTests : IDisposable
