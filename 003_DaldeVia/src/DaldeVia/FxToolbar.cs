@@ -902,8 +902,8 @@ namespace DaldeVia
         {
             if (this.intervalTimer != null)
             {
-                // Infinite for both the due time and the period stops further callbacks without
-                // disposing the timer.
+                // An infinite due time and period stop further callbacks without disposing the
+                // timer.
                 this.intervalTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
